@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace ZentaBex{
+	/// <summary>
+	/// Declares no members, so attaching it adds no behaviour.
+	/// </summary>
+	public class GoogleAdsBannerService : MonoBehaviour {
+		
+	}
+}
