@@ -9,7 +9,7 @@ public class CoinCollitionController : MonoBehaviour {
 
 	public GameObject effectGoldNumber;
 
-	float coinReward = Constants.BonusCoinRegularPrice;
+	int coinReward = Constants.BonusCoinRegularPrice;
 
 	bool flagDestroying = false;
 	

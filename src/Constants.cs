@@ -98,6 +98,11 @@ public static class Constants {
     public static float EnemyImpulseMultiplicy = 0.016f;
     public static float EnemyDestroyReductionDrag = 0.6f;
 
+    // ENEMY AI (1 is the plain pull toward the player)
+    public static int AIAttackToCenter = 2;
+    public static int AIAttackToCenterAndOut = 3;
+    public static int AIChange = 4;
+
 
     // BALLPATH
     public static float BallDistanceAngleRelation = 7f;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using MoreMountains.NiceVibrations;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using ZentaBex;
 

@@ -232,17 +232,17 @@ public class InflationUtils {
     /// Reset all data.
     /// </summary>
     public void Reset() {
-        // Each constructor reloads its saved value, so values left in settings under these keys
-        // come back here.
-        inflationEnemyForce = new InflationRatio("currentInflationEnemyForce", UpdatesAndInflationConstants.InflationMultiplyEnemyForceStart);
-        inflationEnemyResistance = ZentaBex.Settings.LoadFloat("currentInflationEnemyResistance", UpdatesAndInflationConstants.UpdateEnemyResistanceStart);
-        inflationUpgradeForce = new InflationRatio("currentInflationUpgradeForce", UpdatesAndInflationConstants.UpdateForceStartUpdate);
-        inflationUpgradeForceCoins = new InflationRatio("currentInflationUpgradeForceCoins", UpdatesAndInflationConstants.UpdateForceStartCoins);
-        inflationUpgradeResistance = new InflationRatio("currentInflationUpgradeResistance", UpdatesAndInflationConstants.UpdateResistanceStartUpdate);
-        inflationUpgradeResistanceCoins = new InflationRatio("currentInflationUpgradeResistanceCoins", UpdatesAndInflationConstants.UpdateResistanceStartCoins);
-        inflationUpgradeCoinsPercent = new InflationRatio("currentInflationUpgradeCoins", UpdatesAndInflationConstants.UpdateCoinsStartUpdate);
-        inflationUpgradeCoinsNeeded = new InflationRatio("currentInflationUpgradeCoinsPercent", UpdatesAndInflationConstants.UpdateCoinsStartCoins);
-        inflationSkinCoinsNeeded = new InflationRatio("currentInflationSkinCoins", UpdatesAndInflationConstants.UpdateSkinStartCoins);
+        // Each ratio goes back to its start value and saves it.
+        inflationEnemyForce.Reset();
+        inflationEnemyResistance = UpdatesAndInflationConstants.UpdateEnemyResistanceStart;
+        ZentaBex.Settings.Save("currentInflationEnemyResistance", inflationEnemyResistance);
+        inflationUpgradeForce.Reset();
+        inflationUpgradeForceCoins.Reset();
+        inflationUpgradeResistance.Reset();
+        inflationUpgradeResistanceCoins.Reset();
+        inflationUpgradeCoinsPercent.Reset();
+        inflationUpgradeCoinsNeeded.Reset();
+        inflationSkinCoinsNeeded.Reset();
     }
 
 }

@@ -66,7 +66,7 @@ public class StageController : MonoBehaviour
     /// Rebuilds up to StageMaxShowStagesInScene stages starting at the current one, stopping early
     /// at the end of the stage data.
     /// </summary>
-    public void FirstLoadStage(bool noForceThemes = true)
+    public void FirstLoadStage(bool first = true)
     {
         stagesInScene.Clear();
         DeleteAllChilds(stageLayer.transform);
@@ -79,9 +79,9 @@ public class StageController : MonoBehaviour
             StageModel stage = gameModel.stages[i];
             StageTypeModel stageType = stageTypes.stages.Find(t => t.type.Equals(stage.size));
 
-            // With the default noForceThemes = true, a theme unlocked at that stage does not
+            // With the default first = true, a theme unlocked at that stage does not
             // replace the active theme here.
-            string stageTheme = GetStageTheme(i, noForceThemes);
+            string stageTheme = GetStageTheme(i, first);
 
             GameObject stageGameObject = (GameObject)Instantiate(Resources.Load(themeController.GetPrefabMainStage(stageTheme, stage.size)), stageLayer.transform);
             GameObject backgroundGameObject = (GameObject)Instantiate(Resources.Load(themeController.GetPrefabBackground(stageTheme, stage.size)), stageLayer.transform);
@@ -187,16 +187,16 @@ public class StageController : MonoBehaviour
 
     /// <summary>
     /// Priority, lowest to highest: active theme, bonus stage, theme unlocked at that stage (when
-    /// noForceThemes is false).
+    /// firstStage is false).
     /// </summary>
-    public string GetStageTheme(int stage, bool noForceThemes = false)
+    public string GetStageTheme(int stage, bool firstStage = false)
     {
         string stageTheme = themeController.GetTheme();
         if (gameModel.stages[stage].type.ToLower().Equals(Constants.BONUS_STAGE_NAME.ToLower()))
         {
             stageTheme = Constants.BONUS_STAGE_NAME;
         }
-        if (noForceThemes)
+        if (firstStage)
         {
             return stageTheme;
         }

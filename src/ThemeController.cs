@@ -1,6 +1,5 @@
 using Facebook.Unity;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections.Generic;
@@ -132,7 +131,7 @@ public class ThemeController : MonoBehaviour {
     /// <summary>
     /// Splits themes by IsThemeSelectable; passing both flags false returns an empty list.
     /// </summary>
-    public List<ThemeObject>  GetThemeList(bool addSelectables, bool addUnselectables) {
+    public List<ThemeObject>  GetThemeList(bool addSelectables, bool addUnselectables = false) {
         List<ThemeObject> list = GetThemeList();
         
         List<ThemeObject> filteredList = new List<ThemeObject>();

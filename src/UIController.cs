@@ -278,8 +278,8 @@ public class UIController : MonoBehaviour {
         if (debugTextFps.activeInHierarchy) debugTextFps.transform.GetComponent<UnityCommon.FpsDisplay>().Reset();
     }
 
-    public void ShowConffetiEffect(bool enabled = true) {
-        conffetiEffect.SetActive(enabled);
+    public void ShowConffetiEffect(bool _show = true) {
+        conffetiEffect.SetActive(_show);
     }
 
     public string GetScreenName() {

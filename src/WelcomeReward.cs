@@ -33,12 +33,11 @@ public class WelcomeReward {
     /// </summary>
     public int GetRewardAndProcess() {
         int reward = GetReward();
+        // Read before SetLastPlayTime below moves the last play time to now.
+        long actualElapsedTime = DateTimeOffset.Now.ToUnixTimeSeconds() - lastPlayTime - Constants.WRMinTimeReward;
         if (reward > 0) {
             SetLastPlayTime();
         }
-        // Read after a possible SetLastPlayTime above, so when a reward was given the elapsed time
-        // is counted from now and comes out negative.
-        long actualElapsedTime = DateTimeOffset.Now.ToUnixTimeSeconds() - lastPlayTime - Constants.WRMinTimeReward;
         long hours = actualElapsedTime / 3600L;
         // Stores twice the current Unix time, which puts lastPlayTime far in the future. Elapsed
         // time then stays negative, so GetReward returns 0 and IsRewardTime stays false until a

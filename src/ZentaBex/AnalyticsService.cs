@@ -241,12 +241,12 @@ namespace ZentaBex
         }
 
         //CustomEvent
-        public static void CustomEvent(string customEventName, Dictionary<string, object> eventData)
+        public static void CustomEvent(string eventName, Dictionary<string, object> customEvent)
         {
             Debug.Log("-[ZENTABEX] Analytics: Send CustomEvent");
 
-            AnalyticsEvent.Custom(customEventName, eventData);
-            SendToFacebook(customEventName, new Dictionary<string, object>(eventData));
+            AnalyticsEvent.Custom(eventName, customEvent);
+            SendToFacebook(eventName, new Dictionary<string, object>(customEvent));
         }
 
 
@@ -274,7 +274,7 @@ namespace ZentaBex
             SendAutoDataToFacebook();
         }
 
-        public static void SendAutoDataToFacebook(bool force = false)
+        public static void SendAutoDataToFacebook(bool forced = false)
         {
             if (!Facebook.Unity.FB.IsInitialized)
             {
@@ -296,7 +296,7 @@ namespace ZentaBex
             DateTime currentDate = DateTime.Now;
             int totalDays = (int)(currentDate - firstPlayDate).TotalDays;
 
-            if(force)
+            if(forced)
             {
                 // A forced check treats the player as one day in, so only the Day 1 summary can go
                 // out, unless it was already sent. In that case the Day 2 branch still needs a
