@@ -18,11 +18,17 @@ public class JobsShopTests : GameTest
 
     static bool Dimmed(Host host, string upgrade) { return Dimmed(host.Canvas.transform.Find("UIPowerUp/" + upgrade + "/ButtonUpgrade")); }
 
-    static string[] Names(string path) { return Host.Find(path).transform.Cast<Transform>().Select(t => t.gameObject.name).ToArray(); }
+    static Transform[] Children(string path)
+    {
+        Transform parent = Host.Find(path).transform;
+        return Enumerable.Range(0, parent.childCount).Select(parent.GetChild).ToArray();
+    }
+
+    static string[] Names(string path) { return Children(path).Select(t => t.gameObject.name).ToArray(); }
 
     static string[] Texts(string path, string child)
     {
-        return Host.Find(path).transform.Cast<Transform>().Select(t => t.Find(child).GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
+        return Children(path).Select(t => t.Find(child).GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
     }
 
     [Fact]

@@ -142,8 +142,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-        public void SendMessage(string methodName) { Scene.SendMessage(this, methodName, new object[0], true); }
-
         public void SendMessage(string methodName, object value) { Scene.SendMessage(this, methodName, new object[] { value }, true); }
 
         public static GameObject Find(string name)
@@ -235,7 +233,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
@@ -321,8 +319,6 @@ namespace UnityEngine
             rotation = rotation * Quaternion.AngleAxis(xAngle, new Vector3(1, 0, 0))
                 * Quaternion.AngleAxis(yAngle, new Vector3(0, 1, 0)) * Quaternion.AngleAxis(zAngle, new Vector3(0, 0, 1));
         }
-
-        public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
     }
 
     public class RectTransform : Transform

@@ -527,8 +527,6 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue) { return Get(key) ?? defaultValue; }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
         public static void DeleteAll()
         {
             Values.Clear();
