@@ -10,6 +10,7 @@ using System.Text;
 using TMPro;
 using UnityCommon;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.UI;
 using ZentaBex;
 
@@ -34,7 +35,12 @@ public class Host
     {
         RegisterPrefabs();
 
-        GameSettingService settings = new GameObject("GameSettingService").AddComponent<GameSettingService>();
+        GameObject settingsObject = new GameObject("GameSettingService");
+        settingsObject.SetActive(false);
+        GameSettingService settings = settingsObject.AddComponent<GameSettingService>();
+        settings.musicMixer = new AudioMixer();
+        settings.sfxMixer = new AudioMixer();
+        settingsObject.SetActive(true);
 
         GameObject cameraObject = new GameObject("MainCamera") { tag = "MainCamera" };
         cameraObject.transform.position = Constants.CameraDefaultPosition;

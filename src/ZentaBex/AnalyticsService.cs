@@ -285,8 +285,8 @@ namespace ZentaBex
             Debug.Log("-[ZENTABEX] Analytics: Check for AutoData to Facebook.");
 
             // When no first play time is stored, the current time is used as the default, which
-            // gives zero days and sends nothing. This method only reads the key and never writes
-            // it.
+            // gives zero days and sends nothing. This method only reads the key;
+            // FinalizeFacebookAutoData stores it when the first session ends.
             long firstPlayTime = Settings.Load("FacebookAnalyticsFirstPlayTime", DateTime.Now.Ticks);
             DateTime firstPlayDate = new DateTime(firstPlayTime);
             // Truncates to midnight so days are counted in calendar days. A first play at 23:00
@@ -363,6 +363,8 @@ namespace ZentaBex
             // SendAutoDataToFacebook, so the two methods can disagree on the day count for the
             // same moment.
             long firstPlayTime = Settings.Load("FacebookAnalyticsFirstPlayTime", DateTime.Now.Ticks);
+            // The first session to end keeps its time as the first play time for later day counts.
+            Settings.Save("FacebookAnalyticsFirstPlayTime", firstPlayTime);
             DateTime firstPlayDate = new DateTime(firstPlayTime);
 
             DateTime currentDate = DateTime.Now;
@@ -396,9 +398,8 @@ namespace ZentaBex
                 stageString = "16-20";
             }
 
-            // Adds to the first-day totals only within 24 hours of the first play. totalDays equal
-            // to 1 matches neither branch, so sessions in the second 24-hour window are never
-            // recorded. The Day 2 totals start once totalDays is above 1.
+            // Adds to the first-day totals only within 24 hours of the first play, and to the Day 2
+            // totals from the second 24-hour window on, until the Day 2 summary is sent.
             if (!firstDataSent && totalDays < 1)
             {
                 // Whole minutes only, and each session is floored separately. Three sessions of 90
@@ -412,7 +413,7 @@ namespace ZentaBex
 
                 Debug.Log("-[ZENTABEX] Analytics: Save the AutoData for Facebook:  First Day. Session : " + sessionLength + ". Last Screen: " + lastScreen + ". Stage: " + stage);
             }
-            else if(!secondDataSent && totalDays > 1)
+            else if(!secondDataSent && totalDays >= 1)
             {
                 int sessionLength = Settings.Load("FacebookAnalyticsSecondDataSessionLength", 0) + Mathf.FloorToInt(currentSessionTime / 60);
                 Settings.Save("FacebookAnalyticsSecondDataSessionLength", sessionLength);
