@@ -505,6 +505,7 @@ public class GameController : MonoBehaviour
         inflationUtils.Reset();
         // Clear updates
         updatesController.ResetAllData();
+        updatesController.CalculateUpdates();
         uiController.DrawUpdates(this.currentCoins);
         // Clear Stage
         stageController.ResetCurrent();

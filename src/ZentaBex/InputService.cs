@@ -19,6 +19,7 @@ namespace ZentaBex{
 				cam = Camera.main;
 			}
 
+			mousePrevX=mousePrevY=-1;
 			move.dx=0;
 			move.dy=0;
 			move.vx=0;
