@@ -67,7 +67,7 @@ public class JobsToolsTests : GameTest
         Assert.Equal("2/21", SkinCount(host));
 
         host.Press("GameController.DeleteAllPrefs");
-        Assert.False(PlayerPrefs.HasKey("currentCoins"));
+        Assert.Equal(-1, PlayerPrefs.GetFloat("currentCoins", -1));
         host = Host.Load();
         Assert.Equal("1", Text(StageNumber));
         Assert.Equal("0", Text("TextStageScore"));
@@ -209,8 +209,6 @@ public class JobsToolsTests : GameTest
     {
         Host host = Host.Load();
         GameSettingService settings = host.Script<GameSettingService>();
-        settings.musicMixer = new AudioMixer();
-        settings.sfxMixer = new AudioMixer();
         host.Press("GameSettingService.SetMusicVolume", "0.5");
         host.Press("GameSettingService.SetSfxVolume", "0.25");
         host.Press("GameSettingService.SetPointsLast", "40");
