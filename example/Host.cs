@@ -207,8 +207,8 @@ public class Host
         foreach (GameObject go in AllObjects())
         {
             if (!go.activeInHierarchy) continue;
-            string text = go.GetComponent<TextMeshProUGUI>() is TextMeshProUGUI tmp && tmp.text != "" ? tmp.text : null;
-            if (text != null) output.AppendLine(PathOf(go.transform) + ": " + text);
+            string text = StandIn.Existing<TextMeshProUGUI>(go)?.text ?? StandIn.Existing<Text>(go)?.text;
+            if (!string.IsNullOrEmpty(text)) output.AppendLine(PathOf(go.transform) + ": " + text);
         }
         foreach (string tag in new[] { Constants.TagPlayer, Constants.TagEnemy, Constants.TagCoins })
         {
@@ -270,7 +270,7 @@ public class Host
     {
         GameObject go = Find(path);
         if (go != null && index >= 0) go = index < go.transform.childCount ? go.transform.GetChild(index).gameObject : null;
-        Button button = go == null ? null : go.GetComponent<Button>();
+        Button button = go == null ? null : StandIn.Existing<Button>(go);
         if (button == null) return "no button at " + path + (index >= 0 ? " " + index : "");
         button.onClick.Invoke();
         StandIn.RunFrame();

@@ -2,7 +2,6 @@ using System.Linq;
 using TMPro;
 using UnityCommon;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.Monetization;
 using UnityEngine.UI;
 using Xunit;

@@ -21,6 +21,12 @@ namespace UnityEngine
 
         public static GameObject[] RootObjects() { return Scene.roots.ToArray(); }
 
+        /// <summary>The object's component of that type, without making a blank one.</summary>
+        public static T Existing<T>(GameObject go) where T : Component
+        {
+            return go.components.Find(c => c is T && !c.destroyed) as T;
+        }
+
         public static void RunFrame() { Scene.RunFrame(); }
 
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) Scene.RunFrame(); }
