@@ -202,6 +202,8 @@ public class CharacterController : MonoBehaviour
     }
 
     public void DeleteAllEnemies() {
+        // Enemies still waiting in CreateEnemyAfterTime are dropped too.
+        StopAllCoroutines();
         DeleteAllChilds(this.enemiesLayer.transform);
     }
 
@@ -212,8 +214,7 @@ public class CharacterController : MonoBehaviour
     public void DrawEnemies(StageEnemyModel stageEnemyModel, WavesModel wavesModel, GameObject stageObject, float stageRadius) {
         this.startPosition = this.characterPrefab.transform.position;
 
-        // Coroutines already running from an earlier call are not stopped here, so their enemies
-        // can still appear after this clear.
+        // Also stops the delayed enemies of an earlier call, so none of them appear after this clear.
         this.DeleteAllEnemies();
 
         float enemyStartShowTime = 0;

@@ -46,6 +46,11 @@ public class CoinCollitionController : MonoBehaviour {
 		this.coinAnimator = GetComponent<Animator>();
 	}
 
+	// The gold number is not under the coin, so it is removed here when the coin goes untouched.
+	void OnDestroy () {
+		Destroy(this.destroyEffect);
+	}
+
 	void FixedUpdate () {
 		transform.Rotate(0, 0, 4);
 	}

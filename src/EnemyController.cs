@@ -198,11 +198,10 @@ public class EnemyController : MonoBehaviour {
     public float enemyForce;
 
     private void AddAttackForce(float distance) {
-        // Switches tactic whenever rounded elapsed seconds is a multiple of the current period.
-        // Adding 1 moves the rounded time off that multiple, so the next fixed steps do not switch
-        // again straight away.
-        if(aiType == Constants.AIChange && (Mathf.RoundToInt(timeElapsed) % currentAiSwithTime) == 0) {
-            timeElapsed += 1;
+        // Switches tactic once the current period has passed, then counts the next period from
+        // zero.
+        if(aiType == Constants.AIChange && timeElapsed >= currentAiSwithTime) {
+            timeElapsed = 0;
             currentAiSwithTime = Utils.GetRandom((int)aiSwitchTime.from, (int)aiSwitchTime.to + 1);
             currentAiType = Utils.GetRandom(1, 4);
         }

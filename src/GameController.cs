@@ -166,9 +166,9 @@ public class GameController : MonoBehaviour
 
     public void AcceptWelcomeReward()
     {   
-        // Pays the reward out gradually through Update instead of all at once. This replaces any
-        // amount still pending rather than adding to it.
-        this.remainSumCoins =  welcomeReward.GetRewardAndProcess();
+        // Pays the reward out gradually through Update instead of all at once, on top of any
+        // amount still pending.
+        this.remainSumCoins +=  welcomeReward.GetRewardAndProcess();
         CheckNotifications();
     }
 

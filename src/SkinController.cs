@@ -64,7 +64,8 @@ public class SkinController : MonoBehaviour
             scrollTargetPosition = this.scrollRect.verticalNormalizedPosition;
             stopAutoScroll = false;
         }
-        if(scrollTimeElapsed < Constants.UIEffectSkinScrollTime && this.scrollRect.verticalNormalizedPosition != scrollTargetPosition)
+        // A press on the list (StopAutoMovement) stops the automatic scroll.
+        if(!stopAutoScroll && scrollTimeElapsed < Constants.UIEffectSkinScrollTime && this.scrollRect.verticalNormalizedPosition != scrollTargetPosition)
         {
             // The start is reset to the current position every frame with a growing t, so the
             // motion slows as it nears the target.
@@ -128,6 +129,8 @@ public class SkinController : MonoBehaviour
         buyedSkinList = new List<string>();
         buyedSkinList.Add("Player/BallPlayerMetal01");
         Settings.SaveObjectToFile(buyedSkinList, Constants.SettingsBuyedSkinsFile);
+        skinList.ForEach(p => p.buyed = buyedSkinList.Contains(p.skinFile));
+        buyedSkinCount = buyedSkinList.Count;
     }
 
     /// <summary>
@@ -149,11 +152,12 @@ public class SkinController : MonoBehaviour
         }
         foreach (string buyedSkin in buyedSkinList)
         {
-            // Every bought id must exist in skinList, otherwise Find returns null and this line
-            // throws.
-            skinList.Find(p => p.skinFile.Equals(buyedSkin)).buyed = true;
+            // A bought id that is no longer in skinList stays saved but is skipped, as in
+            // ReDrawSkinList.
+            Skin skin = skinList.Find(p => p.skinFile.Equals(buyedSkin));
+            if (skin != null) skin.buyed = true;
         }
-        buyedSkinCount = buyedSkinList.Count;
+        buyedSkinCount = skinList.FindAll(p => p.buyed).Count;
     }
 
     GameObject CreateSkinLockButton(GameObject parent, Vector2 buttonPosition)
@@ -241,6 +245,7 @@ public class SkinController : MonoBehaviour
 
                 scrollStartPosition = scrollRect.verticalNormalizedPosition;
                 scrollTimeElapsed = 0;
+                stopAutoScroll = false;
 
                 if (!buyedAnimated)
                 {

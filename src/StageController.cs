@@ -138,19 +138,19 @@ public class StageController : MonoBehaviour
         nextThemeLights = themeController.GetLightForTheme(GetStageTheme(currentStage, false));
         Debug.Log("[Ball Action]: Next Stage Lighting(fog): " + nextThemeGlobalLightingParameters.fogColor);
 
-        // A theme unlocked at the following stage is applied to the appended stage's prefab only.
-        if (themeController.UnlockedThemeInNextStage(CurrentStage+1) != null)
-        {
-            nextStageTheme = themeController.UnlockedThemeInNextStage(CurrentStage + 1);
-        }
-
-
-        // A theme unlocked at the entered stage becomes the active theme; it is checked second, so
-        // its name replaces the one set above.
+        // A theme unlocked at the entered stage becomes the active theme.
         if (themeController.UnlockedThemeInNextStage(CurrentStage) != null)
         {
             nextStageTheme = themeController.UnlockedThemeInNextStage(CurrentStage);
             themeController.SetNewTheme(nextStageTheme);
+        }
+
+
+        // A theme unlocked at the following stage is applied to the appended stage's prefab only;
+        // it is checked second, so its name replaces the one set above.
+        if (themeController.UnlockedThemeInNextStage(CurrentStage+1) != null)
+        {
+            nextStageTheme = themeController.UnlockedThemeInNextStage(CurrentStage + 1);
         }
 
         // A bonus stage always uses the bonus prefabs, whatever theme applies.

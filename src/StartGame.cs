@@ -34,8 +34,10 @@ public class StartGame : MonoBehaviour
         }
     }    
 
-    // Called by Unity player when leaving the app on iPhone (goes to background)
-    void OnApplicationPause() {
+    // Called by Unity player when leaving the app on iPhone (goes to background), and with false
+    // when the app comes back, which reports nothing
+    void OnApplicationPause(bool pause) {
+        if (!pause) { return; }
         Debug.Log("-[Sumo Balls]: Application ending after " + Time.time + " seconds");
         AnalyticsService.GameOver();
     }    

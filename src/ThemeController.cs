@@ -75,8 +75,9 @@ public class ThemeController : MonoBehaviour {
         }
 
         // Eases from the current position toward the target over UIEffectSkinScrollTime seconds;
-        // the start point moves every frame, so the motion slows as it approaches.
-        if (scrollTimeElapsed < Constants.UIEffectSkinScrollTime && scrollRect.verticalNormalizedPosition != scrollTargetPosition) {
+        // the start point moves every frame, so the motion slows as it approaches. A press on the
+        // list (StopAutoMovement) stops it.
+        if (!stopAutoScroll && scrollTimeElapsed < Constants.UIEffectSkinScrollTime && scrollRect.verticalNormalizedPosition != scrollTargetPosition) {
             scrollStartPosition = scrollRect.verticalNormalizedPosition;
             scrollTimeElapsed += Time.deltaTime;
             scrollRect.verticalNormalizedPosition = Mathf.Lerp(scrollStartPosition, scrollTargetPosition, scrollTimeElapsed / Constants.UIEffectSkinScrollTime);
@@ -313,6 +314,7 @@ public class ThemeController : MonoBehaviour {
                 // Resetting the elapsed time restarts the eased scroll animation in Update.
                 scrollStartPosition = scrollRect.verticalNormalizedPosition;
                 scrollTimeElapsed = 0;
+                stopAutoScroll = false;
             }
 
 

@@ -153,9 +153,7 @@ public class UpgradeTabController : MonoBehaviour
         tabCoin.transform.localPosition = new Vector2(tabCoin.transform.localPosition.x, -1005f);
         tabCoin.transform.GetComponent<Image>().color = new Color32(183, 130, 68, 255);
         tabCoin.transform.Find("Icon").GetComponent<Image>().color = new Color32(184, 184, 184, 255);
-        // This uses -6.2 while ShowCoinTab uses -4.1, so the coin icon also shifts sideways when
-        // toggled.
-        tabCoin.transform.Find("Icon").GetComponent<RectTransform>().anchoredPosition = new Vector2(-6.2f, 24f);
+        tabCoin.transform.Find("Icon").GetComponent<RectTransform>().anchoredPosition = new Vector2(-4.1f, 24f);
 
         tabCoinContent.SetActive(false);
     }

@@ -129,6 +129,21 @@ public class JobsPlayTests : GameTest
     }
 
     [Fact]
+    public void RetryFromThePauseLayerDropsEnemiesStillToAppear()
+    {
+        Settings.Save(Constants.SettingsCurrentStage, 7);
+        Host host = Host.Load();
+        host.Press("GameController.StartPlay");
+        for (int i = 0; i < 60 && GameObject.FindWithTag(Constants.TagEnemy) == null; i++) StandIn.RunFrame();
+        host.Press("GameController.PauseResume");
+        host.Press("GameController.RetryStage");
+        StandIn.RunSeconds(1);
+        Assert.True(Active("UIHomeScreen"));
+        Assert.Null(GameObject.FindWithTag(Constants.TagEnemy));
+        NoErrors();
+    }
+
+    [Fact]
     public void PauseStopsTimeWhilePlayingOnly()
     {
         Host host = Host.Load();

@@ -23,12 +23,14 @@ public class JobsSessionTests : GameTest
         Assert.True(Active("UIWelcomeRewardScreen"));
         Assert.Equal("155", Text("UIWelcomeRewardScreen/PanelInside/TextRewardedCoin"));
 
+        // Coins of an enemy just pushed off are still pending when the reward is accepted.
+        host.Script<CharacterController>().MessageEnemyDestroyed(100);
         host.Press("GameController.AcceptWelcomeReward");
         Assert.True(Logged("Offline Earnings {hours: 1}"));
         Assert.InRange(Coins(), 1, 150);
-        StandIn.RunSeconds(2);
-        // The float counter may land a hair under 155 and show 154.
-        Assert.InRange(Coins(), 154, 155);
+        StandIn.RunSeconds(3);
+        // The float counter may land a hair under 255 and show 254.
+        Assert.InRange(Coins(), 254, 255);
         NoErrors();
     }
 
@@ -158,7 +160,9 @@ public class JobsSessionTests : GameTest
         host.Execute("pause");
         Assert.Equal(855, Settings.LoadFloat(Constants.SettingsCurrenCoins, 0), 0);
         Assert.InRange(Settings.LoadLong("SettingsLastPlayTime", 0), Now - 5, Now);
+        int gameOvers = StandIn.Log.Count(l => l.Contains("AnalyticsEvent.GameOver"));
         host.Execute("resume");
+        Assert.Equal(gameOvers, StandIn.Log.Count(l => l.Contains("AnalyticsEvent.GameOver")));
         host.Execute("focus off");
         host.Execute("focus on");
         host.Press("GameController.ForceSendAnalytics");

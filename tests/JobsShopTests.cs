@@ -114,6 +114,16 @@ public class JobsShopTests : GameTest
     }
 
     [Fact]
+    public void ASavedSkinNoLongerInTheCatalogIsSkipped()
+    {
+        Settings.SaveObjectToFile(new List<string> { "Player/BallPlayerMetal01", "Retired/ballpanda" }, "buyedSkins");
+        Host host = Host.Load();
+        host.Press("GameController.ShowSkinsLayer");
+        Assert.Equal("1/21", Text("UISkinScreen/SkinUnlocked/TextUnlockNumber"));
+        NoErrors();
+    }
+
+    [Fact]
     public void ThemeListShowsUnlocksAndClickingAThemeSwitchesStageFogLightsAndLighting()
     {
         Host host = Host.Load();

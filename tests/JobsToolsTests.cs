@@ -212,10 +212,14 @@ public class JobsToolsTests : GameTest
         host.Press("GameSettingService.SetSfxVolume", "0.25");
         host.Press("GameSettingService.SetPointsLast", "40");
         host.Press("GameSettingService.SetPointsRecord", "90");
-        Assert.True(Logged("AudioMixer.SetFloat musicVol -13.86"));
-        Assert.True(Logged("AudioMixer.SetFloat sfxVol -27.73"));
+        Assert.True(Logged("AudioMixer.SetFloat musicVol -6.02"));
+        Assert.True(Logged("AudioMixer.SetFloat sfxVol -12.04"));
         Assert.Equal(0.5f, settings.GetMusicVolume());
         Assert.Equal(40, settings.GetPointsLast());
+        // Silence is the muted level, not minus infinity.
+        host.Press("GameSettingService.SetMusicVolume", "0");
+        host.Press("GameSettingService.SetSfxVolume", "0");
+        Assert.True(Logged("AudioMixer.SetFloat musicVol -80") && Logged("AudioMixer.SetFloat sfxVol -80"));
 
         // Not saved unless asked: a second start has the defaults.
         settings = Host.Load().Script<GameSettingService>();

@@ -26,7 +26,7 @@ namespace UnityCommon {
 
         private IEnumerator UpdateCounter() {
             // Created once and reused on every pass, so the loop does not allocate each cycle.
-            var waitForDelay = new WaitForSeconds(updateFrequency);
+            var waitForDelay = new WaitForSecondsRealtime(updateFrequency);
 
             while (true) {
                 var lastFrameCount = Time.frameCount;

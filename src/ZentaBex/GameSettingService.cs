@@ -82,10 +82,10 @@ namespace ZentaBex{
 					musicMixer.SetFloat (this.musicMixerExposedParameter, -80f);
 				}
 				else{
-					Debug.Log ("-[ZENTABEX] Settings Service: Loading Music Mixer values. Enabled"+(Mathf.Log(gameSettings.musicVolume)*20f));
-					// Converts the linear volume with the natural log times 20. For example, 1
-					// gives 0 and 0.5 gives about -13.9.
-					musicMixer.SetFloat (this.musicMixerExposedParameter, Mathf.Log (gameSettings.musicVolume) * 20f);
+					Debug.Log ("-[ZENTABEX] Settings Service: Loading Music Mixer values. Enabled"+(Mathf.Log10 (Mathf.Max (gameSettings.musicVolume, 0.0001f))*20f));
+					// Converts the linear volume to decibels, 20 times its log10, floored at -80 as
+					// when muted. For example, 1 gives 0, 0.5 gives about -6 and 0 gives -80.
+					musicMixer.SetFloat (this.musicMixerExposedParameter, Mathf.Log10 (Mathf.Max (gameSettings.musicVolume, 0.0001f)) * 20f);
 				}
 			}
 
@@ -96,7 +96,7 @@ namespace ZentaBex{
 				if (!gameSettings.sfxEnabled) {
 					sfxMixer.SetFloat (this.sfxMixerExposedParameter, -80f);
 				} else {
-					sfxMixer.SetFloat (this.sfxMixerExposedParameter, Mathf.Log (gameSettings.sfxVolume) * 20f);
+					sfxMixer.SetFloat (this.sfxMixerExposedParameter, Mathf.Log10 (Mathf.Max (gameSettings.sfxVolume, 0.0001f)) * 20f);
 				}
 			}
 		}
@@ -154,7 +154,7 @@ namespace ZentaBex{
 
 			// Enable/Disable Static Mixer
 			if (this.musicMixer != null) {
-				musicMixer.SetFloat (this.musicMixerExposedParameter, Mathf.Log (this.gameSettings.musicVolume) * 20f);
+				musicMixer.SetFloat (this.musicMixerExposedParameter, Mathf.Log10 (Mathf.Max (this.gameSettings.musicVolume, 0.0001f)) * 20f);
 			}
 			
 			if (save)
@@ -166,7 +166,7 @@ namespace ZentaBex{
 			this.gameSettings.musicVolume=musicVolume;
 
 			if (this.musicMixer != null) {
-				musicMixer.SetFloat (this.musicMixerExposedParameter, Mathf.Log (musicVolume) * 20f);
+				musicMixer.SetFloat (this.musicMixerExposedParameter, Mathf.Log10 (Mathf.Max (musicVolume, 0.0001f)) * 20f);
 			}
 
 			if (save)
@@ -221,7 +221,7 @@ namespace ZentaBex{
 
 			// Enable/Disable Static Mixer
 			if (this.sfxMixer != null) {
-				sfxMixer.SetFloat (this.sfxMixerExposedParameter, Mathf.Log (this.gameSettings.sfxVolume) * 20f);
+				sfxMixer.SetFloat (this.sfxMixerExposedParameter, Mathf.Log10 (Mathf.Max (this.gameSettings.sfxVolume, 0.0001f)) * 20f);
 			}
 
 
@@ -233,7 +233,7 @@ namespace ZentaBex{
 			this.gameSettings.sfxVolume=sfxVolume;
 
 			if (this.sfxMixer != null) {
-				sfxMixer.SetFloat (this.sfxMixerExposedParameter, Mathf.Log (sfxVolume) * 20f);
+				sfxMixer.SetFloat (this.sfxMixerExposedParameter, Mathf.Log10 (Mathf.Max (sfxVolume, 0.0001f)) * 20f);
 			}
 
 

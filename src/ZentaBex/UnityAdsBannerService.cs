@@ -45,7 +45,7 @@ namespace ZentaBex{
 
 		IEnumerator ShowBannerWhenReady()
 		{
-			while (!Advertisement.IsReady("banner"))
+			while (!Advertisement.IsReady(bannerPlacementId))
 			{
 				yield return new WaitForSeconds(0.5f);
 			}

@@ -89,6 +89,12 @@ namespace ZentaBex{
 				return;
 			}
 
+			// The ad is asked for again once its placement is ready.
+			if (!Monetization.IsReady (placementId)) {
+				StartCoroutine(ShowRewardedWhenReady(placementId, finishCallback));
+				return;
+			}
+
 			this.finishCallback =finishCallback;
 			this.showingRewardAd = true;
 			Debug.Log ("-[ZENTABEX] Unity Ads: Start Reward ("+placementId+")");
@@ -99,22 +105,30 @@ namespace ZentaBex{
 			(Monetization.GetPlacementContent (placementId) as ShowAdPlacementContent).Show (showAdCallbacks);
 		}
 
+		private IEnumerator ShowRewardedWhenReady (string placementId, ShowAdFinishCallback finishCallback) {
+			while (!Monetization.IsReady (placementId)) {
+				yield return new WaitForSeconds(0.25f);
+			}
+
+			ShowRewarded (placementId, finishCallback);
+		}
+
 		void HandleShowResult (ShowResult result)
 		{
 			switch (result) {
 			case ShowResult.Finished:
 				Debug.Log ("-[ZENTABEX] Unity Ads: The ad was successfully show");
-				AnalyticsService.AdFinishShow (true);
+				AnalyticsService.AdFinishShow (showingRewardAd);
 				if (showingRewardAd) {
 					AnalyticsService.AdCompleteAdAction (true);
 				}
 				break;
 			case ShowResult.Skipped:
-				AnalyticsService.AdSkiped (true);
+				AnalyticsService.AdSkiped (showingRewardAd);
 				Debug.Log ("-[ZENTABEX] Unity Ads: The ad was skipped before reaching the end.");
 				break;
 			case ShowResult.Failed:
-				AnalyticsService.AdSkiped (true);
+				AnalyticsService.AdSkiped (showingRewardAd);
 				Debug.Log ("-[ZENTABEX] Unity Ads: The ad failed to be shown.");
 				break;
 			}

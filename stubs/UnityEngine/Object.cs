@@ -205,6 +205,7 @@ namespace UnityEngine
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal float resumeTime;
+        internal bool realtime;
         internal int steppedFrame;
     }
 
@@ -223,6 +224,8 @@ namespace UnityEngine
             Scene.Step(this, coroutine);
             return coroutine;
         }
+
+        public void StopAllCoroutines() { coroutines.Clear(); }
 
         internal MonoBehaviour CloneBehaviour()
         {

@@ -217,7 +217,7 @@ namespace UnityEngine
             {
                 c.destroyed = true;
                 c.gameObject.destroyed = true;
-                if (c is MonoBehaviour b) { behaviours.Remove(b); b.coroutines.Clear(); }
+                if (c is MonoBehaviour b) { behaviours.Remove(b); b.coroutines.Clear(); if (b.awoken) Invoke(b, "OnDestroy", null, false); }
             }
             go.transform.Detach();
         }
@@ -266,7 +266,7 @@ namespace UnityEngine
                 if (b.destroyed || !b.gameObject.activeInHierarchy) continue;
                 foreach (Coroutine co in b.coroutines.ToArray())
                 {
-                    if (co.steppedFrame == Time.frameCount || co.resumeTime > Time.time + 1e-5f) continue;
+                    if (co.steppedFrame == Time.frameCount || co.resumeTime > (co.realtime ? Time.realtimeSinceStartup : Time.time) + 1e-5f) continue;
                     if (b.coroutines.Contains(co)) Step(b, co);
                 }
             }
@@ -288,7 +288,9 @@ namespace UnityEngine
                 if (!more) { co.stack.Pop(); continue; }
                 object current = top.Current;
                 if (current is IEnumerator nested) { co.stack.Push(nested); continue; }
-                co.resumeTime = current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
+                co.realtime = current is WaitForSecondsRealtime;
+                co.resumeTime = current is WaitForSeconds wait ? Time.time + wait.seconds
+                    : current is WaitForSecondsRealtime real ? Time.realtimeSinceStartup + real.seconds : 0;
                 return;
             }
             b.coroutines.Remove(co);
@@ -558,6 +560,12 @@ namespace UnityEngine
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    public class WaitForSecondsRealtime
+    {
+        internal readonly float seconds;
+        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
