@@ -62,8 +62,8 @@ public class CharacterController : MonoBehaviour
     /// Requires a drawn character, since the effect is moved to the character's x and y.
     /// </summary>
     public void ShowUpdateEffect() {
-        Transform effectTransform = (GameObject.Find("EffectLayer").transform).Find("EffectUpgrade");
-        effectTransform.transform.position = new Vector3(this.characterPrefab.transform.position.x, this.characterPrefab.transform.position.y, -0.5625f);
+        Transform effectTransform = GameObject.Find("EffectLayer").transform.Find("EffectUpgrade");
+        effectTransform.position = new Vector3(this.characterPrefab.transform.position.x, this.characterPrefab.transform.position.y, -0.5625f);
         
         // Clear before Play restarts the burst from empty instead of adding to particles still
         // alive from the previous upgrade.

@@ -27,8 +27,8 @@ public class CoinCollitionController : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		this.effectLayer = GameObject.Find("EffectLayer").gameObject;
-		this.gameController = GameObject.Find("GameController").gameObject.GetComponent(typeof(GameController)) as GameController;
+		this.effectLayer = GameObject.Find("EffectLayer");
+		this.gameController = GameObject.Find("GameController").GetComponent<GameController>();
 		this.coinGetSFX = GameObject.Find("SfxBonusCoinGet").GetComponent<AudioSource>();
 		this.camera = GameObject.Find("MainCamera").GetComponent<Camera>();
 		this.canvasRectTransform = GameObject.Find("CanvasUI").GetComponent<RectTransform>();

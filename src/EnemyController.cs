@@ -120,7 +120,6 @@ public class EnemyController : MonoBehaviour {
         GameObject groupEffectLayer = GameObject.Find("EffectLayer");
 
         string typeEffect = "S";
-        int reward1 = this.reward;
 
         float width = this.transform.localScale.x;
         if(width >= 0f && width <= 0.3f) {
@@ -169,7 +168,7 @@ public class EnemyController : MonoBehaviour {
         }
 
         configGoldNumber.transform.Find("Root").transform.position = new Vector3(screenPosX, screenPos.y, 0f);
-        text.text = "+" + reward1.ToString();
+        text.text = "+" + this.reward.ToString();
     }
 
     /// <summary>

@@ -24,8 +24,7 @@ public static class InputUtils {
     /// </summary>
     public static Vector2 GetOneTouchPosition() {
         if(Application.isEditor) {
-            Vector2 ret = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-            return ret;
+            return new Vector2(Input.mousePosition.x, Input.mousePosition.y);
         } else {
             if(Input.touchCount == 1) {
                 return Input.touches[0].position;

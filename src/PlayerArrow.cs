@@ -20,7 +20,7 @@ public class PlayerArrow : MonoBehaviour {
         playerArrow = gameObject.transform.Find("PlayerArrow").gameObject;
         // Canvas scale converts the fixed 150 px offset into screen pixels on different
         // resolutions.
-        screenScale = GameObject.Find("CanvasUI").gameObject.transform.localScale.x;
+        screenScale = GameObject.Find("CanvasUI").transform.localScale.x;
     }
 
 

@@ -80,7 +80,7 @@ public class PlayerController : MonoBehaviour {
         previousRotationQuaternion = rotationQuaternion;
         velX = velY = 0f;
 
-        float scaleMultiplicy = GameObject.Find("CanvasUI").gameObject.transform.localScale.x;
+        float scaleMultiplicy = GameObject.Find("CanvasUI").transform.localScale.x;
 
         // Scales drag sensitivity against canvas scale. A canvas scale of 0.5 gives 1.5 times
         // InputMultiplyRelation, and 1 gives 1 times.

@@ -163,7 +163,6 @@ public class SkinController : MonoBehaviour
     GameObject CreateSkinLockButton(GameObject parent, Vector2 buttonPosition)
     {
         GameObject button = (GameObject)Instantiate(Resources.Load("Prefabs/UI/IconBallSkinLock"), parent.transform);
-        Button buttonComponent = button.transform.GetComponent<Button>();
 
         button.transform.SetParent(parent.transform);
         button.transform.GetComponent<RectTransform>().localPosition = new Vector3(buttonPosition.x, buttonPosition.y, 0);
@@ -174,7 +173,6 @@ public class SkinController : MonoBehaviour
     GameObject CreateSkinButton(GameObject parent, Vector2 buttonPosition, string textureFile, bool selected = false)
     {
         GameObject button = (GameObject)Instantiate(Resources.Load("Prefabs/UI/IconBallSkin"), parent.transform);
-        Button buttonComponent = button.transform.GetComponent<Button>();
 
         button.transform.SetParent(parent.transform);
 
@@ -235,10 +233,9 @@ public class SkinController : MonoBehaviour
                 }
                 else
                 {
-                    RectTransform contentRect = content.GetComponent<RectTransform>();
                     // Row offset y maps to 1 - y/contentHeight, so the first row (y = 0) gives 1,
                     // the top.
-                    newScrollPosition = ((1 - ((calculatedPosition.y - 0) / contentHeight)));
+                    newScrollPosition = 1 - (calculatedPosition.y / contentHeight);
                 }
 
                 scrollTargetPosition = newScrollPosition;
@@ -368,7 +365,7 @@ public class SkinController : MonoBehaviour
                 return null;
             }
 
-            return skinList[Utils.GetRandom(0, skinList.Count)].skinFile.ToString();
+            return skinList[Utils.GetRandom(0, skinList.Count)].skinFile;
         }
         catch
         {

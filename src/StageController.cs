@@ -119,8 +119,8 @@ public class StageController : MonoBehaviour
     {
         if (deleteStage != null)
         {
-            Destroy(deleteStage.stageGameObject.gameObject);
-            Destroy(deleteStage.stageBackgroundGameObject.gameObject);
+            Destroy(deleteStage.stageGameObject);
+            Destroy(deleteStage.stageBackgroundGameObject);
             deleteStage = null;
         }
     }

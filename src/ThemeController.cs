@@ -173,7 +173,6 @@ public class ThemeController : MonoBehaviour {
 
         GameObject newButton = Instantiate(Resources.Load("Prefabs/UI/StageSkinLock"),parent.transform) as GameObject;
         
-        Button tempButton = newButton.transform.GetComponent<Button>();
         newButton.transform.SetParent(parent.transform);
 
 
@@ -192,7 +191,6 @@ public class ThemeController : MonoBehaviour {
 
         GameObject newButton = Instantiate(Resources.Load("Prefabs/UI/StageSkin"),parent.transform) as GameObject;
         
-        Button tempButton = newButton.transform.GetComponent<Button>();
         newButton.transform.SetParent(parent.transform);
 
         newButton.transform.GetComponent<RectTransform>().localPosition = new Vector3(buttonPosition.x, buttonPosition.y, 0);
@@ -246,7 +244,7 @@ public class ThemeController : MonoBehaviour {
         if (theme.themeData.unlock.type == THEME_TYPE_STAGE_CLEAR) {
             // The +1 in the divisor keeps the value under 100 until the stage count passes the
             // requirement, and avoids dividing by zero when amount is 0.
-            return (int)(stageController.CurrentStage*100/(theme.themeData.unlock.amount + 1));
+            return stageController.CurrentStage*100/(theme.themeData.unlock.amount + 1);
         } else {
             return 0;
         }
@@ -306,7 +304,6 @@ public class ThemeController : MonoBehaviour {
                 if (item >= decoratedList.Count) {
                     scrollTargetPosition = 0;
                 } else {
-                    RectTransform contentRectTransform = content.GetComponent<RectTransform>();
                     // Normalized scroll 1 is the top. The item at y = 120 in a 360 px range gives
                     // 1 - 1/3 ≈ 0.67.
                     scrollTargetPosition = 1 - (nextPosition.y / rangeScroll);

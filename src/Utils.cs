@@ -111,7 +111,7 @@ public static class Utils {
         }
 
         // Rounding to 2 places happens before formatting, so extra decimals past 2 show as zeros.
-        double newNumber = System.Math.Round(number / (float)1000000000, 2);
+        double newNumber = System.Math.Round(number / 1000000000f, 2);
         return string.Format("{0:N" + decimals + "} G", newNumber);
     }
 

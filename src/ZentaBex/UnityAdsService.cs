@@ -67,8 +67,7 @@ namespace ZentaBex{
 				yield return new WaitForSeconds(0.25f);
 			}
 
-			ShowAdPlacementContent ad = null;
-			ad = Monetization.GetPlacementContent (placementId) as ShowAdPlacementContent;
+			ShowAdPlacementContent ad = Monetization.GetPlacementContent (placementId) as ShowAdPlacementContent;
 
 			if (ad != null) {
 				AnalyticsService.AdStartShow (false);

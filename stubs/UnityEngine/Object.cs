@@ -180,8 +180,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
-
         public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 
         /// <summary>Called when the component joins an object, and when a clone of it does.</summary>
