@@ -137,37 +137,37 @@ public class EnemyController : MonoBehaviour {
             this.destroyAudioL.PlayOneShot(this.destroyAudioL.clip);
         }
 
-        GameObject config = (GameObject)Instantiate(Resources.Load("Prefabs/Effect/EffectGold" + typeEffect), groupEffectLayer.transform);
-        config.transform.SetParent(groupEffectLayer.transform);
+        GameObject effect = (GameObject)Instantiate(Resources.Load("Prefabs/Effect/EffectGold" + typeEffect), groupEffectLayer.transform);
+        effect.transform.SetParent(groupEffectLayer.transform);
 
-        config.transform.position = new Vector3(this.gameObject.transform.localPosition.x, this.gameObject.transform.localPosition.y, -0.5f);
-        config.transform.Find("GoldExplode").transform.GetComponent<ParticleSystem>().Play();
+        effect.transform.position = new Vector3(this.gameObject.transform.localPosition.x, this.gameObject.transform.localPosition.y, -0.5f);
+        effect.transform.Find("GoldExplode").transform.GetComponent<ParticleSystem>().Play();
 
-        config.AddComponent<EffectCoinDestroyController>();
+        effect.AddComponent<EffectCoinDestroyController>();
 
         Vector3 screenPos = mainCamera.WorldToScreenPoint(this.gameObject.transform.position);
 
-        GameObject configGoldNumber = (GameObject)Instantiate(Resources.Load("Prefabs/Effect/EffectGoldNumber"), config.transform);
-        configGoldNumber.transform.SetParent(config.transform);
+        GameObject goldNumberEffect = (GameObject)Instantiate(Resources.Load("Prefabs/Effect/EffectGoldNumber"), effect.transform);
+        goldNumberEffect.transform.SetParent(effect.transform);
 
         float screenPosX = screenPos.x;
-        float width2 = configGoldNumber.transform.Find("Root/TextGoldNumber").transform.GetComponent<RectTransform>().sizeDelta.x / 2f * this.screenScale;
+        float textHalfWidth = goldNumberEffect.transform.Find("Root/TextGoldNumber").transform.GetComponent<RectTransform>().sizeDelta.x / 2f * this.screenScale;
 
-        TMPro.TextMeshProUGUI text = configGoldNumber.transform.Find("Root/TextGoldNumber").transform.GetComponent<TMPro.TextMeshProUGUI>();
+        TMPro.TextMeshProUGUI text = goldNumberEffect.transform.Find("Root/TextGoldNumber").transform.GetComponent<TMPro.TextMeshProUGUI>();
 
         // Keeps the label's half width plus a 10 px margin inside each screen edge. It also
         // switches alignment toward the edge it was pushed from.
-        if(screenPosX < width2 + 10f) {
-            screenPosX = width2 + 10f;
+        if(screenPosX < textHalfWidth + 10f) {
+            screenPosX = textHalfWidth + 10f;
             text.alignment = TMPro.TextAlignmentOptions.Left;
         }
 
-        if(screenPosX > this.screenWidth - width2 - 10f) {
-            screenPosX = this.screenWidth - width2 - 10f;
+        if(screenPosX > this.screenWidth - textHalfWidth - 10f) {
+            screenPosX = this.screenWidth - textHalfWidth - 10f;
             text.alignment = TMPro.TextAlignmentOptions.Right;
         }
 
-        configGoldNumber.transform.Find("Root").transform.position = new Vector3(screenPosX, screenPos.y, 0f);
+        goldNumberEffect.transform.Find("Root").transform.position = new Vector3(screenPosX, screenPos.y, 0f);
         text.text = "+" + this.reward.ToString();
     }
 

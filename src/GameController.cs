@@ -550,7 +550,7 @@ public class GameController : MonoBehaviour
             // from spawning enemies.
             flagHomeScreen = true;
 // Muestra confetti
-            uiController.ShowConffetiEffect(_show:true);
+            uiController.ShowConffetiEffect(show:true);
             DrawLevel(repaintPlayer:false);
             updatingLevel = false;
             uiController.DrawStagesMap(stageController.GetStageWaveCount(), stageController.GetStageWaveCount());
@@ -628,10 +628,10 @@ public class GameController : MonoBehaviour
             RenderSettings.ambientGroundColor = Color.Lerp(stageController.GetStageGlobalLighting().GetGroundColor(), stageController.GetNextStageGlobalLighting().GetGroundColor(), moveToNextStageFogAnimationTime);
 
             var image = stageController.GetStageFog().GetComponent<Image>();
-            var image2 = stageController.GetNextStageFog().GetComponent<Image>();
+            var nextImage = stageController.GetNextStageFog().GetComponent<Image>();
             
             image.color = Color.Lerp(new Color(image.color.r, image.color.g, image.color.b, 1), new Color(image.color.r, image.color.g, image.color.b, 0), moveToNextStageFogAnimationTime);
-            image2.color = Color.Lerp(new Color(image2.color.r, image2.color.g, image2.color.b, 0), new Color(image2.color.r, image2.color.g, image2.color.b, 1), moveToNextStageFogAnimationTime);
+            nextImage.color = Color.Lerp(new Color(nextImage.color.r, nextImage.color.g, nextImage.color.b, 0), new Color(nextImage.color.r, nextImage.color.g, nextImage.color.b, 1), moveToNextStageFogAnimationTime);
 
             stageController.GetStageLights().ForEach(p => {
 
@@ -665,10 +665,10 @@ public class GameController : MonoBehaviour
                 RenderSettings.ambientSkyColor = stageController.GetStageGlobalLighting().GetSkyColor();
                 RenderSettings.ambientEquatorColor = stageController.GetStageGlobalLighting().GetEquatorColor();
                 RenderSettings.ambientGroundColor = stageController.GetStageGlobalLighting().GetGroundColor();
-                stageController.SetNextStageFog(stageController.GetNextStageFog());
+                stageController.SetCurrentStageFog(stageController.GetNextStageFog());
                 themeController.ShowThemeFog(stageController.GetStageTheme(stageController.CurrentStage, firstStage: false));
 
-                stageController.SetNextStageLights(stageController.GetNextStageLights());
+                stageController.SetCurrentStageLights(stageController.GetNextStageLights());
                 themeController.ShowThemeLight(stageController.GetStageTheme(stageController.CurrentStage, firstStage: false));
             }
 

@@ -176,8 +176,8 @@ public class SkinController : MonoBehaviour
 
         button.transform.SetParent(parent.transform);
 
-        Sprite bundle = Resources.Load<Sprite>("Textures/UI/BallSkin/" + textureFile);
-        button.GetComponent<Image>().sprite = bundle;
+        Sprite sprite = Resources.Load<Sprite>("Textures/UI/BallSkin/" + textureFile);
+        button.GetComponent<Image>().sprite = sprite;
 
         if (selected)
         {

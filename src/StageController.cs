@@ -238,7 +238,7 @@ public class StageController : MonoBehaviour
         return nextThemeFog;
     }
 
-    public void SetNextStageFog(GameObject themeFog)
+    public void SetCurrentStageFog(GameObject themeFog)
     {
         currentThemeFog = themeFog;
     }
@@ -253,7 +253,7 @@ public class StageController : MonoBehaviour
         return nextThemeLights;
     }
 
-    public void SetNextStageLights(List<GameObject> themeLights)
+    public void SetCurrentStageLights(List<GameObject> themeLights)
     {
         currentThemeLights = themeLights;
     }
@@ -342,12 +342,12 @@ public class StageController : MonoBehaviour
     /// </summary>
     public void DrawStage()
     {
-        Vector3 previusStagePosition = Vector3.zero;
-        Vector3 previousStageTwoPosition = Vector3.zero;
+        Vector3 previousStagePosition = Vector3.zero;
+        Vector3 stagePosition = Vector3.zero;
 
         bool isFirstStage = true;
 
-        float usedPosition = 0;
+        float previousStageRadius = 0;
 
         float usedAngle = Constants.StageAngleBetween;
 
@@ -358,7 +358,7 @@ public class StageController : MonoBehaviour
             if (isFirstStage)
             {
                 isFirstStage = false;
-                previousStageTwoPosition = Vector3.zero;
+                stagePosition = Vector3.zero;
                 // The first stage keeps the angle stored from earlier layouts, so the alternation
                 // continues after the front stage is removed.
                 usedAngle = stagesInScene[i].usedAngle;
@@ -377,8 +377,8 @@ public class StageController : MonoBehaviour
                 stagesInScene[i].usedAngle = usedAngle;
                 // Distance between centers is half this width plus half the previous width plus
                 // StageSpaceBetween.
-                float distance = (rend.bounds.size.x / 2) + (usedPosition) + Constants.StageSpaceBetween;
-                previousStageTwoPosition = Utils.CalculatePosition(previusStagePosition, usedAngle, distance);
+                float distance = (rend.bounds.size.x / 2) + (previousStageRadius) + Constants.StageSpaceBetween;
+                stagePosition = Utils.CalculatePosition(previousStagePosition, usedAngle, distance);
             }
 
             // Stages already placed keep their position; only new ones are moved.
@@ -387,13 +387,13 @@ public class StageController : MonoBehaviour
                 sis.stageGameObject.transform.SetParent(stageLayer.transform);
                 sis.stageBackgroundGameObject.transform.SetParent(stageLayer.transform);
 
-                sis.stageGameObject.transform.localPosition = previousStageTwoPosition;
-                sis.stageBackgroundGameObject.transform.localPosition = previousStageTwoPosition;
+                sis.stageGameObject.transform.localPosition = stagePosition;
+                sis.stageBackgroundGameObject.transform.localPosition = stagePosition;
             }
-            previousStageTwoPosition = sis.stageGameObject.transform.localPosition;
+            stagePosition = sis.stageGameObject.transform.localPosition;
             sis.isDrawed = true;
-            usedPosition = (rend.bounds.size.x / 2);
-            previusStagePosition = previousStageTwoPosition;
+            previousStageRadius = (rend.bounds.size.x / 2);
+            previousStagePosition = stagePosition;
         }
     }
 

@@ -278,8 +278,8 @@ public class UIController : MonoBehaviour {
         if (debugTextFps.activeInHierarchy) debugTextFps.transform.GetComponent<UnityCommon.FpsDisplay>().Reset();
     }
 
-    public void ShowConffetiEffect(bool _show = true) {
-        conffetiEffect.SetActive(_show);
+    public void ShowConffetiEffect(bool show = true) {
+        conffetiEffect.SetActive(show);
     }
 
     public string GetScreenName() {
@@ -482,11 +482,11 @@ public class UIController : MonoBehaviour {
     /// does the reverse. Each image is toggled together with its collider, so only the visible
     /// button takes input.
     /// </summary>
-    public void SetPause(bool resume = false) {
-        Debug.Log("Pause: " + resume.ToString());
-        UIPauseLayer.SetActive(resume);
+    public void SetPause(bool pause = false) {
+        Debug.Log("Pause: " + pause.ToString());
+        UIPauseLayer.SetActive(pause);
 
-        if (resume) {
+        if (pause) {
             UIButtonPauseImageOn.enabled = false;
             UIButtonPauseColliderOn.enabled = false;
             UIButtonPauseImageOff.enabled = true;
