@@ -43,7 +43,7 @@ public static class Constants {
     /// <summary>
     /// Starts one screen width to the left, the negative of GameWidthScreen.
     /// </summary>
-    public static float GameStartDrawBackgroundPosition = -1125;
+    public static float GameStartDrawBackgroundPosition = -GameWidthScreen;
     public static float GameWidthAdvancePuzzle = 250;
     /// <summary>
     /// Fractions of the screen width, so 0.25 places the player a quarter of the way across.
@@ -137,5 +137,5 @@ public static class Constants {
     /// Reward cap: 50 + 1260 = 1310 coins. At one coin a minute this is reached after 900 + 1260 *
     /// 60 seconds, about 21 hours 15 minutes away.
     /// </summary>
-    public static long WRRewardMaxReward = 50 + 21 * 60;
+    public static long WRRewardMaxReward = WRRewardMinReward + 21 * 60;
 }
