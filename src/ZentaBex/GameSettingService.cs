@@ -82,10 +82,8 @@ namespace ZentaBex{
 					musicMixer.SetFloat (this.musicMixerExposedParameter, -80f);
 				}
 				else{
-					Debug.Log ("-[ZENTABEX] Settings Service: Loading Music Mixer values. Enabled"+(Mathf.Log10 (Mathf.Max (gameSettings.musicVolume, 0.0001f))*20f));
-					// Converts the linear volume to decibels, 20 times its log10, floored at -80 as
-					// when muted. For example, 1 gives 0, 0.5 gives about -6 and 0 gives -80.
-					musicMixer.SetFloat (this.musicMixerExposedParameter, Mathf.Log10 (Mathf.Max (gameSettings.musicVolume, 0.0001f)) * 20f);
+					Debug.Log ("-[ZENTABEX] Settings Service: Loading Music Mixer values. Enabled"+ToDecibels (gameSettings.musicVolume));
+					musicMixer.SetFloat (this.musicMixerExposedParameter, ToDecibels (gameSettings.musicVolume));
 				}
 			}
 
@@ -96,9 +94,17 @@ namespace ZentaBex{
 				if (!gameSettings.sfxEnabled) {
 					sfxMixer.SetFloat (this.sfxMixerExposedParameter, -80f);
 				} else {
-					sfxMixer.SetFloat (this.sfxMixerExposedParameter, Mathf.Log10 (Mathf.Max (gameSettings.sfxVolume, 0.0001f)) * 20f);
+					sfxMixer.SetFloat (this.sfxMixerExposedParameter, ToDecibels (gameSettings.sfxVolume));
 				}
 			}
+		}
+
+		/// <summary>
+		/// Converts the linear volume to decibels, 20 times its log10, floored at -80 as when muted.
+		/// For example, 1 gives 0, 0.5 gives about -6 and 0 gives -80.
+		/// </summary>
+		static float ToDecibels(float volume){
+			return Mathf.Log10 (Mathf.Max (volume, 0.0001f)) * 20f;
 		}
 
 		// ============================================
@@ -154,7 +160,7 @@ namespace ZentaBex{
 
 			// Enable/Disable Static Mixer
 			if (this.musicMixer != null) {
-				musicMixer.SetFloat (this.musicMixerExposedParameter, Mathf.Log10 (Mathf.Max (this.gameSettings.musicVolume, 0.0001f)) * 20f);
+				musicMixer.SetFloat (this.musicMixerExposedParameter, ToDecibels (this.gameSettings.musicVolume));
 			}
 			
 			if (save)
@@ -166,7 +172,7 @@ namespace ZentaBex{
 			this.gameSettings.musicVolume=musicVolume;
 
 			if (this.musicMixer != null) {
-				musicMixer.SetFloat (this.musicMixerExposedParameter, Mathf.Log10 (Mathf.Max (musicVolume, 0.0001f)) * 20f);
+				musicMixer.SetFloat (this.musicMixerExposedParameter, ToDecibels (musicVolume));
 			}
 
 			if (save)
@@ -221,7 +227,7 @@ namespace ZentaBex{
 
 			// Enable/Disable Static Mixer
 			if (this.sfxMixer != null) {
-				sfxMixer.SetFloat (this.sfxMixerExposedParameter, Mathf.Log10 (Mathf.Max (this.gameSettings.sfxVolume, 0.0001f)) * 20f);
+				sfxMixer.SetFloat (this.sfxMixerExposedParameter, ToDecibels (this.gameSettings.sfxVolume));
 			}
 
 
@@ -233,7 +239,7 @@ namespace ZentaBex{
 			this.gameSettings.sfxVolume=sfxVolume;
 
 			if (this.sfxMixer != null) {
-				sfxMixer.SetFloat (this.sfxMixerExposedParameter, Mathf.Log10 (Mathf.Max (sfxVolume, 0.0001f)) * 20f);
+				sfxMixer.SetFloat (this.sfxMixerExposedParameter, ToDecibels (sfxVolume));
 			}
 
 
